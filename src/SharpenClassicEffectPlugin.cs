@@ -21,7 +21,7 @@ namespace SharpenClassicEffect
         {
             get
             {
-                return (GetType().Assembly.GetCustomAttribute<AssemblyCopyrightAttribute>()).Copyright;
+                return GetType().Assembly.GetCustomAttribute<AssemblyCopyrightAttribute>().Copyright;
             }
         }
 
@@ -29,7 +29,7 @@ namespace SharpenClassicEffect
         {
             get
             {
-                return (GetType().Assembly.GetCustomAttribute<AssemblyDescriptionAttribute>()).Description;
+                return GetType().Assembly.GetCustomAttribute<AssemblyDescriptionAttribute>().Description;
             }
         }
 
@@ -37,7 +37,7 @@ namespace SharpenClassicEffect
         {
             get
             {
-                return (GetType().Assembly.GetCustomAttribute<AssemblyProductAttribute>()).Product;
+                return GetType().Assembly.GetCustomAttribute<AssemblyProductAttribute>().Product;
             }
         }
 
